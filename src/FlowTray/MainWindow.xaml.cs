@@ -22,7 +22,7 @@ namespace FlowTray
     using System.ServiceProcess;
     using Microsoft.Win32;
     using FlowTraySkin;
-    using Hardcodet.Wpf.TaskbarNotification;
+    using H.NotifyIcon;
     using System.Windows.Input;
     using System.Runtime.CompilerServices;
     using Flow.Core.Localization.LocalizableStrings;
@@ -52,6 +52,8 @@ namespace FlowTray
         public SkinClass mSkin;
         public int mCurrentMode = 0;
         private System.Timers.Timer resize;
+
+        public enum EMode { Connected, All }
 
         public static MainWindow Instance
         {
@@ -145,6 +147,7 @@ namespace FlowTray
                 RegistryUtils.IsAvailable();
 
                 InitializeComponent();
+                InitDeviceNotifications();
 
                 // Make sure that we set the position of the windows, so next time FlowTray launches app will be displayed correctly.  
 
@@ -187,6 +190,7 @@ namespace FlowTray
                 try
                 {
                     mTaskBar = (TaskbarIcon)FindResource("FlowNotifyIcon");
+                    mTaskBar.ForceCreate(false);
                     mTaskBar.ToolTipText = SharedUtils.BrandingString;
                     mTaskBar.DataContext = mCommands;
                 }

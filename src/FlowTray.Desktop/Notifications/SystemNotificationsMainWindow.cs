@@ -6,9 +6,9 @@ using Flow.Core;
 using Microsoft.Win32;
 using Action = System.Action;
 
-namespace FlowTray.Notifications
+namespace FlowTray
 {
-    public class MainWindow : System.Windows.Window
+    public partial class MainWindow : System.Windows.Window
     {
         public void InitDeviceNotifications()
         {

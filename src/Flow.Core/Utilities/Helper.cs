@@ -1,0 +1,25 @@
+using System.Windows;
+using System.Windows.Media;
+
+namespace Flow.Core.Utilities
+{
+    public static class Helper
+    {
+        /// <summary>
+        /// The first descendant of type T in the visual tree, or null.
+        /// </summary>
+        public static T FindVisualChild<T>(DependencyObject parent) where T : DependencyObject
+        {
+            for (int i = 0; i < VisualTreeHelper.GetChildrenCount(parent); i++)
+            {
+                DependencyObject child = VisualTreeHelper.GetChild(parent, i);
+                T found = child as T ?? FindVisualChild<T>(child);
+                if (found != null)
+                {
+                    return found;
+                }
+            }
+            return null;
+        }
+    }
+}
