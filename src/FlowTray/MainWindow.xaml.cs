@@ -81,6 +81,12 @@ namespace FlowTray
                     return false;
                 }
 
+                // Get current folder so interface files can be loaded.
+                Environment.CurrentDirectory = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location);
+
+                // Information from FlowCore might be needed by FlowSetupFiles.
+                SmartAudioConfiguration.CreateConfiguration();
+
                 if (CommandLine.LaunchSaOnStartup)
                 {
                     OpenSmartAudioGui();
@@ -105,12 +111,6 @@ namespace FlowTray
                     CultureInfo.DefaultThreadCurrentCulture = new CultureInfo(sysCulture);
                     CultureInfo.DefaultThreadCurrentUICulture = new CultureInfo(sysCulture);
                 }
-
-                // Get current folder so interface files can be loaded.
-                Environment.CurrentDirectory = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location);
-
-                // Information from FlowCore might be needed by FlowSetupFiles.
-                SmartAudioConfiguration.CreateConfiguration();
 
                 // FlowSetupFiles mediator handler.
                 AudioMediator.Instance.Register(Messages.WdmNotification, (param) =>
