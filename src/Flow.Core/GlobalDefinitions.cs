@@ -15,7 +15,7 @@ namespace Flow.Core
         /// <summary>
         /// What UtilStatus asks of the other program; 0 means nothing asked.
         /// </summary>
-        public enum UtilValues { ShowGui = 1, ToggleMic, ShowProcess, ReloadFollower }
+        public enum UtilValues { ShowGui = 1, ToggleMic, ShowProcess, ReloadFollower, ToggleSpk }
 
         /// <summary>
         /// The sound mode in ModeStatus.

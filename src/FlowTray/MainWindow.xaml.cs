@@ -756,16 +756,19 @@ namespace FlowTray
         private void btnDev_Click(object sender, RoutedEventArgs e)
         {
             RegistryUtils.WriteInt32(RegistryHive.LocalMachine, GlobalDefinitions.AppSyncKey, "UtilStatus", (int)GlobalDefinitions.UtilValues.ShowGui);
+            e.Handled = true;
         }
 
         private void btnMic_Click(object sender, RoutedEventArgs e)
         {
             RegistryUtils.WriteInt32(RegistryHive.LocalMachine, GlobalDefinitions.AppSyncKey, "UtilStatus", (int)GlobalDefinitions.UtilValues.ToggleMic);
+            e.Handled = true;
         }
 
         private void btnSpk_Click(object sender, RoutedEventArgs e)
         {
-            RegistryUtils.WriteInt32(RegistryHive.LocalMachine, GlobalDefinitions.AppSyncKey, "UtilStatus", (int)GlobalDefinitions.UtilValues.ToggleMic);
+            RegistryUtils.WriteInt32(RegistryHive.LocalMachine, GlobalDefinitions.AppSyncKey, "UtilStatus", (int)GlobalDefinitions.UtilValues.ToggleSpk);
+            e.Handled = true;
         }
     }
 }
