@@ -545,6 +545,7 @@ namespace FlowTray
                 bdrTemp.Width = 400;
                 btnAddExpand.Visibility = Visibility.Hidden;
             }
+            this.resize?.Dispose();
             this.resize = new System.Timers.Timer(5);
             if (expand)
                 this.resize.Elapsed += this.Expand;
