@@ -155,7 +155,7 @@ namespace FlowTray
                 SetWindowPosition();
 
                 //++ Adjust fonts font size to fit in localized strings.
-                this.tbHpTitle.FontSize = new FontSizeHelper(this.tbHpTitle, 14, 83, 177)._return;
+                this.tbHpTitle.FontSize = new FontSizeHelper(this.tbHpTitle, 14, 83, 177).FontSize;
 
                 btnDev.DataContext = "pack://application:,,,/FlowTraySkin;component/Resources/Images/Dev.png";
                 btnMic.DataContext = "pack://application:,,,/FlowTraySkin;component/Resources/Images/Mic.png";
@@ -662,7 +662,7 @@ namespace FlowTray
         private void OnRegistryKeyChanged(object sender, EventArgs e)
         {
             int newValue = ((RegistryMonitor<Int32>.RegistryValueEventArgs)e).valueAfter;
-            string type = ((RegistryMonitor<Int32>)sender)._registryValueName;
+            string type = ((RegistryMonitor<Int32>)sender).RegistryValueName;
 
             Thread t = new Thread(new ThreadStart(() =>
             {

@@ -10,15 +10,15 @@ namespace Flow.Core.Utilities
     /// </summary>
     public class FontSizeHelper
     {
-        public double _return;
+        public double FontSize;
 
         public FontSizeHelper(TextBlock textBlock, double maxSize, double maxHeight, double maxWidth)
         {
             var typeface = new Typeface(textBlock.FontFamily, textBlock.FontStyle, textBlock.FontWeight, textBlock.FontStretch);
             double pixelsPerDip = VisualTreeHelper.GetDpi(textBlock).PixelsPerDip;
-            for (_return = maxSize; _return > 1; _return -= 0.5)
+            for (FontSize = maxSize; FontSize > 1; FontSize -= 0.5)
             {
-                var text = new FormattedText(textBlock.Text ?? string.Empty, CultureInfo.CurrentUICulture, textBlock.FlowDirection, typeface, _return, Brushes.Black, pixelsPerDip);
+                var text = new FormattedText(textBlock.Text ?? string.Empty, CultureInfo.CurrentUICulture, textBlock.FlowDirection, typeface, FontSize, Brushes.Black, pixelsPerDip);
                 text.MaxTextWidth = maxWidth;
                 if (text.Height <= maxHeight && text.WidthIncludingTrailingWhitespace <= maxWidth)
                 {

@@ -11,7 +11,7 @@ namespace Flow.Core.Utilities
     {
         private const int PollMilliseconds = 300;
 
-        public string _registryValueName;
+        public string RegistryValueName;
         private readonly RegistryHive hive;
         private readonly string key;
         private readonly T defaultValue;
@@ -22,7 +22,7 @@ namespace Flow.Core.Utilities
         {
             this.hive = hive;
             this.key = key;
-            this._registryValueName = valueName;
+            this.RegistryValueName = valueName;
             this.defaultValue = defaultValue;
         }
 
@@ -39,7 +39,7 @@ namespace Flow.Core.Utilities
             using (RegistryKey baseKey = RegistryKey.OpenBaseKey(hive, RegistryView.Default))
             using (RegistryKey subKey = baseKey.OpenSubKey(key))
             {
-                object value = subKey?.GetValue(_registryValueName);
+                object value = subKey?.GetValue(RegistryValueName);
                 return value == null ? defaultValue : (T)Convert.ChangeType(value, typeof(T));
             }
         }
