@@ -94,7 +94,7 @@ namespace FlowTray
 
                 Process[] runningProcesses = Process.GetProcessesByName(Path.GetFileNameWithoutExtension(Assembly.GetEntryAssembly().Location));
                 var currentSessionID = Process.GetCurrentProcess().SessionId;
-                CommandLine.FlowAlreadyOpen = (runningProcesses.Where(c => c.SessionId == currentSessionID).ToArray()).Count() > 1;
+                CommandLine.FlowAlreadyOpen = runningProcesses.Count(c => c.SessionId == currentSessionID) > 1;
 
                 if (CommandLine.FlowAlreadyOpen && !CommandLine.ErrorRelaunch)
                 {
@@ -351,7 +351,7 @@ namespace FlowTray
             }
 
             // Clear level meter.
-            ((Image)(imgProgress)).Width = 0;
+            ((Image)imgProgress).Width = 0;
         }
 
         /// <summary>
@@ -363,7 +363,7 @@ namespace FlowTray
             {
                 if (peak != 0)
                 {
-                    ((Image)(imgProgress)).Width = (double)(peak * 320);
+                    ((Image)imgProgress).Width = peak * 320;
                     prev = -1;
                 }
                 else
@@ -372,7 +372,7 @@ namespace FlowTray
                 }
                 if (prev > 2)
                 {
-                    ((Image)(imgProgress)).Width = 0;
+                    ((Image)imgProgress).Width = 0;
                 }
             }
         }
@@ -391,9 +391,7 @@ namespace FlowTray
                 return;
             }
 
-            Uri uri = null;
-
-            uri = new Uri("pack://application:,,,/FlowTraySkin;component/Resources/Icons/" +
+            Uri uri = new Uri("pack://application:,,,/FlowTraySkin;component/Resources/Icons/" +
                 (SharedUtils.BrandingType == 0 ? "Branding1.ico" : "Branding2.ico"), UriKind.Absolute);
 
             mTaskBar.IconSource = BitmapFrame.Create(uri);
@@ -744,7 +742,7 @@ namespace FlowTray
         {
             if (type == "UtilStatus")
             {
-                GlobalDefinitions.UtilValues realMode = (GlobalDefinitions.UtilValues)(int)mode;
+                GlobalDefinitions.UtilValues realMode = (GlobalDefinitions.UtilValues)mode;
                 switch (realMode)
                 {
                     case GlobalDefinitions.UtilValues.ReloadFollower:

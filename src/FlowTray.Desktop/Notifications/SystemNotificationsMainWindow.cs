@@ -26,7 +26,7 @@ namespace FlowTray
             Application.Current.Dispatcher.BeginInvoke(DispatcherPriority.Background, new Action(() =>
             {
                 Thread.Sleep(500);
-                FlowTray.MainWindow.Instance.GetIcon(((GlobalDefinitions.IconStates)(-1)));
+                FlowTray.MainWindow.Instance.GetIcon((GlobalDefinitions.IconStates)(-1));
                 FlowLog.Log("FlowTray.Notifications.SystemEvents_DisplaySettingsChanged", Severity.Debug, "Refresh icon for display change");
             }));
         }
@@ -42,7 +42,7 @@ namespace FlowTray
             Application.Current.Dispatcher.BeginInvoke(DispatcherPriority.Background, new Action(() =>
             {
                 Thread.Sleep(500);
-                FlowTray.MainWindow.Instance.GetIcon(((GlobalDefinitions.IconStates)(-1)));
+                FlowTray.MainWindow.Instance.GetIcon((GlobalDefinitions.IconStates)(-1));
                 FlowLog.Log("FlowTray.Notifications.SystemEvents_SessionSwitch", Severity.Debug, "Refresh icon for session switch");
             }));
         }
