@@ -50,7 +50,7 @@ namespace FlowTray
         private CommandBase mCommands = new CommandBase();
         public TaskbarIcon mTaskBar;
         public SkinClass mSkin;
-        public int mCurrentMode = 0;
+        public int mCurrentMode = (int)EMode.Connected;
         private System.Timers.Timer resize;
 
         public enum EMode { Connected, All }
@@ -179,7 +179,7 @@ namespace FlowTray
                 int mode = -1;
                 if (RegistryUtils.ReadInt32(Microsoft.Win32.RegistryHive.LocalMachine, GlobalDefinitions.AppSyncKey, "ModeStatus", ref mode) == false)
                 {
-                    mode = 2; // Default to Voice mode
+                    mode = (int)GlobalDefinitions.OutputModeValues.Voice;
                     RegistryUtils.WriteInt32(Microsoft.Win32.RegistryHive.LocalMachine, GlobalDefinitions.AppSyncKey, "ModeStatus", mode);
                 }
 
@@ -261,10 +261,10 @@ namespace FlowTray
         {
             lvEndpoints.ItemsSource = null;
             lvEndpoints.DataContext = null;
-            mEndpoints.GetEndpointList(mCurrentMode != 0);
+            mEndpoints.GetEndpointList(mCurrentMode != (int)EMode.Connected);
 
             mEndpointVol.Clear();
-            mEndpoints.mCurrentEndpointList = mCurrentMode == 0 ? mEndpoints.mActiveEndpointList : mEndpoints.mUnpluggedEndpointsList;
+            mEndpoints.mCurrentEndpointList = mCurrentMode == (int)EMode.Connected ? mEndpoints.mActiveEndpointList : mEndpoints.mUnpluggedEndpointsList;
 
             lvEndpoints.ItemsSource = mEndpoints.mCurrentEndpointList;
             lvEndpoints.DataContext = mEndpoints.mCurrentEndpointList;
@@ -508,15 +508,15 @@ namespace FlowTray
 
         private void btnEpConnected_Click(object sender, RoutedEventArgs e)
         {
-            mCurrentMode = (mCurrentMode == 0 ? 1 : 0);
+            mCurrentMode = (mCurrentMode == (int)EMode.Connected ? (int)EMode.All : (int)EMode.Connected);
             ResetEndpointList();
 
-            btnEpConnected.DataContext = mCurrentMode == 1;
-            gridEpDropdown.DataContext = mCurrentMode == 1;
-            btnEpAll.DataContext = mCurrentMode == 1;
+            btnEpConnected.DataContext = mCurrentMode == (int)EMode.All;
+            gridEpDropdown.DataContext = mCurrentMode == (int)EMode.All;
+            btnEpAll.DataContext = mCurrentMode == (int)EMode.All;
 
-            RowEp1.DataContext = mCurrentMode == 1;
-            RowEp2.DataContext = mCurrentMode == 1;
+            RowEp1.DataContext = mCurrentMode == (int)EMode.All;
+            RowEp2.DataContext = mCurrentMode == (int)EMode.All;
         }
 
         private void btnMinimize_Click(object sender, RoutedEventArgs e)
