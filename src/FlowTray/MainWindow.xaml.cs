@@ -453,28 +453,28 @@ namespace FlowTray
 
             if (idx != -1)
             {
-                var appEndpointType = mEndpoints.mCurrentEndpointList[idx];
-                if (appEndpointType.IsUnplugged ||
-                    (appEndpointType.IsDefaultPlaybackComEp && appEndpointType.IsDefaultPlaybackMulEp) ||
-                    (appEndpointType.IsDefaultCaptureComEp && appEndpointType.IsDefaultCaptureMulEp))
+                var endpoint = mEndpoints.mCurrentEndpointList[idx];
+                if (endpoint.IsUnplugged ||
+                    (endpoint.IsDefaultPlaybackComEp && endpoint.IsDefaultPlaybackMulEp) ||
+                    (endpoint.IsDefaultCaptureComEp && endpoint.IsDefaultCaptureMulEp))
                 {
                     lvEndpoints.ContextMenu = null;
                     return;
                 }
 
-                if (appEndpointType.IsDefaultPlaybackMulEp ||
-                    appEndpointType.IsDefaultCaptureMulEp)
+                if (endpoint.IsDefaultPlaybackMulEp ||
+                    endpoint.IsDefaultCaptureMulEp)
                 {
-                    menu = (ContextMenu)lvEndpoints.FindResource("Menu2");
+                    menu = (ContextMenu)lvEndpoints.FindResource("CommMenu");
                 }
-                else if (appEndpointType.IsDefaultPlaybackComEp ||
-                         appEndpointType.IsDefaultCaptureComEp)
+                else if (endpoint.IsDefaultPlaybackComEp ||
+                         endpoint.IsDefaultCaptureComEp)
                 {
-                    menu = (ContextMenu)lvEndpoints.FindResource("Menu3");
+                    menu = (ContextMenu)lvEndpoints.FindResource("DefaultMenu");
                 }
                 else
                 {
-                    menu = (ContextMenu)lvEndpoints.FindResource("Menu1");
+                    menu = (ContextMenu)lvEndpoints.FindResource("DefaultAndCommMenu");
                 }
             }
             else
